@@ -26,7 +26,7 @@ public class AssetsFlyItem : BaseItem
         Init();
 
         mValue.text = "+" + Singleton<DataConfig>.Instance.ConvertNumber(val);
-        P.Tools.GameUtils.SetUI2Center(mIcon, mValue);
+        P.Tools.GameUtils.SetUI2Center(mIcon, mValue, 0);
         // Kill running tweens first so a reused item does not keep an old fade or move fighting
         // the new one.
         mCG.DOKillEx();

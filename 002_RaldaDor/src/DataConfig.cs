@@ -4,7 +4,6 @@ using PSDK;
 using ICSharpCode.SharpZipLib.GZip;
 using RaldaDor;
 using DG.Tweening;
-using UnityEngine.U2D;
 using static LitJson.JsonMapper;
 using P.Tools;
 using UnityEngine;

@@ -9,4 +9,5 @@ public enum ECameraType
 {
     e2D,
     e3D,
+    eScene,
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using RaldaDor;
+using P;
 using P.Tools;
 
 public class GameObjectManager : Singleton<GameObjectManager>

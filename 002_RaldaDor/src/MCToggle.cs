@@ -168,7 +168,7 @@ public class MCToggle
 
         this.mInteractable = !isGray;
 
-        GameUtils.SetImageGray(this.mUnDownObj, isGray);
+        GameUtils.SetImageGray(this.mUnDownObj, isGray, canClick);
 
         // The grey text is rebuilt from mDownLabel rather than from the displayed text, so
         // repeated calls do not nest colour tags.

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using RaldaDor;
 using RaldaDor.Event;
+using P;
 using PSDK;
 using UnityEngine;
 
@@ -352,7 +353,7 @@ public class MapNode : PMonoBehaviour
             var info = DataConfig.Instance.GetUnitMappingCfg(unitType);
             if (info != null)//渠道统计
             {
-                SDKManager.Instance.ReportEvent("Finish", "Chapter" + mChapterInfo.ID, info.Name);
+                SDKManager.Instance.ReportEvent("Finish", "Chapter" + mChapterInfo.ID, info.Name, false);
             }
             PEventSystem.Instance.BroadcastEvent(PEvent.RefreshUnitList, this);
             // Finishing the last unit in sorted order completes the chapter and unlocks the next

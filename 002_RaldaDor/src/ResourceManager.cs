@@ -8,6 +8,8 @@ using P.UI;
 using System.IO;
 using P.Tools;
 
+public delegate void ResManagerEventDelegate(WWWRequestHandle handle);
+
 /// <summary>
 /// Downloads run one at a time from a queue pumped by OnUpdate; finished downloads are kept in two
 /// stages, raw requests first, then typed, reference-counted objects after the first Retain call.
@@ -237,6 +239,14 @@ public class ResourceManager : Singleton<ResourceManager>
 
         mFetchingQueue.Add(handle);
         return handle;
+    }
+
+    /// <summary>
+    /// Loads at once through Resources; the callbacks are not called on this path.
+    /// </summary>
+    public T LoadAsset<T>(string path, ResManagerEventDelegate completeCallback = null, ResManagerEventDelegate errorCallback = null) where T : UnityEngine.Object
+    {
+        return Resources.Load<T>(path);
     }
 
 

@@ -11,7 +11,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UBDA;
-using UBDA.Cs;
 using PSDK;
 
 /// <summary>
@@ -124,7 +123,7 @@ public class UIMain : BaseUI
         // Endless spin, one full turn every 5 seconds, linear so the loop has no seam.
         mPigLight.CachedRect.DOLocalRotateEx(Vector3.forward * 360, 5f, RotateMode.FastBeyond360).SetEase(Ease.Linear).SetLoops(-1);
         // Start fully transparent so the looping fade-in to white is visible.
-        mPigFinger.color = "FFFFFF00".ConverHexToColor();
+        mPigFinger.color = GameUtils.ConverHexToColor("FFFFFF00");
         mPigFinger.DOColorEx(Color.white, 2.0f).SetEase(Ease.OutBounce).SetLoops(-1);
         // Self-assignment runs the setter so the stored setting is pushed to the audio manager and
         // the icons on first open.
@@ -176,7 +175,7 @@ public class UIMain : BaseUI
                             (Singleton<PlayerCtrl>.Instance.RuntimeInfo.Goldx2Timer > 0 ? 2 : 1), 3) +"/s";
                 break;
             case PEvent.RefreshUnitList:
-                mAvailableUnitTypes = Singleton<MainCtrl>.Instance.GetAvailableUnitTypes().Clone();
+                mAvailableUnitTypes = Singleton<MainCtrl>.Instance.GetAvailableUnitTypes().Clone<List<int>>();
                 mAvailableUnitTypes.Sort(SortUnitList);
                 mScrollView.RefreshShownItems();
                 break;

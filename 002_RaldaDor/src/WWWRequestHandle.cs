@@ -1,5 +1,4 @@
 using RaldaDor;
-using P.Framework;
 using P.Tools;
 
 using System;

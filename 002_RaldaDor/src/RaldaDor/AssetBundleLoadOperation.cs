@@ -30,6 +30,43 @@ namespace RaldaDor
         public abstract bool IsDone();
     }
 
+    /// <summary>
+    /// Opens one bundle: once downloadIsDone turns true, FinishDownload runs a single time and
+    /// sets either assetBundle or error; Update then returns false so the manager takes the result.
+    /// </summary>
+    public abstract class AssetBundleDownloadOperation : AssetBundleLoadOperation
+    {
+        private bool mDone;
+
+        public string assetBundleName { get; private set; }
+        public LoadedAssetBundle assetBundle { get; protected set; }
+        public string error { get; protected set; }
+
+        protected abstract bool downloadIsDone { get; }
+        protected abstract void FinishDownload();
+        public abstract string GetSourceURL();
+
+        public AssetBundleDownloadOperation(string assetBundleName)
+        {
+            this.assetBundleName = assetBundleName;
+        }
+
+        public override bool Update()
+        {
+            if (!mDone && downloadIsDone)
+            {
+                FinishDownload();
+                mDone = true;
+            }
+            return !mDone;
+        }
+
+        public override bool IsDone()
+        {
+            return mDone;
+        }
+    }
+
     public class AssetBundleOpenFromLocalOperation : AssetBundleDownloadOperation
     {
         private string path;
@@ -149,6 +186,14 @@ namespace RaldaDor
                 return true;
             }
             return mRequest != null && mRequest.isDone;
+        }
+
+        /// <summary>
+        /// Null until the asset request has finished, or when the asset is not a T.
+        /// </summary>
+        public override T GetAsset<T>()
+        {
+            return mRequest != null && mRequest.isDone ? mRequest.asset as T : null;
         }
     }
 
