@@ -17,7 +17,7 @@ public class BaseApp : SingletonMono<BaseApp>
     protected long mNowUnixTime;
 
     /// <summary>
-    /// mNowUnixTime must hold the unix time at startup; whole seconds since startup are added, e.g.
+    /// mNowUnixTime holds the unix time at startup; whole seconds since startup are added, e.g.
     /// 1700000000 + 12.9s gives 1700000012.
     /// </summary>
     public long NowUnixTime { get { return mNowUnixTime + (long)UnityEngine.Time.realtimeSinceStartup; } }  // 现在的unix时间戳
@@ -30,6 +30,7 @@ public class BaseApp : SingletonMono<BaseApp>
         // Updates are switched on before subclasses run their init.
         this.StopUpdate = false;
 
+        mNowUnixTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Time.realtimeSinceStartup;
         this.OnInitCompleted();
     }
 

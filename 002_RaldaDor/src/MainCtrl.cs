@@ -192,6 +192,7 @@ public class MainCtrl : Singleton<MainCtrl>
     void OnLoadedMap()
     {
         mIsMapLoaded = true;
+        Singleton<PlayerCtrl>.Instance.RefreshProfit(false);
         var mainUI = Singleton<UIManager>.Instance.GetUI<UIMain>();
         if (null != mainUI)
         {

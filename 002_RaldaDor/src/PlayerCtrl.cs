@@ -84,7 +84,7 @@ public class PlayerCtrl : Singleton<PlayerCtrl>
             Info = JsonMapper.ToObject<PlayerInfo>(jsonStr);
         }
 
-        // Profit is computed silently here because listeners may not exist yet at startup.
+        // Does nothing until MainCtrl.CurCfg is set; MainCtrl.OnLoadedMap refreshes it then.
         RefreshProfit(false);
 
         //离线收益

@@ -34,8 +34,7 @@ namespace PSDK
         private IPlatformImp _platform;
         public SDKImp()
         {
-            // The constructor never returns null, so the PCImp branch never runs.
-            _platform = new AndroidImp();
+            _platform = Application.platform == RuntimePlatform.Android ? new AndroidImp() : null;
             if (_platform == null)
             {
                 _platform = new PCImp();
