@@ -95,6 +95,7 @@ public class TaskManager : SingletonMono<TaskManager>
     {
         if (task != null)
         {
+            mTaskList.Add(task);
             StartCoroutine(c);
         }
     }
