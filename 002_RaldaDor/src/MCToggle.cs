@@ -60,7 +60,7 @@ public class MCToggle
         downObj = this.mTransform.Find("UnDown/Value");
         this.mUnDownLabel = downObj == null ? null : downObj.GetComponent<Text>();
 
-        downObj = this.mTransform.Find("UnDown/Value");
+        downObj = this.mTransform.Find("Down/Value");
         this.mDownLabel = downObj == null ? null : downObj.GetComponent<Text>();
 
         // Down is hidden at creation so the toggle always starts off.

@@ -121,7 +121,7 @@ namespace RaldaDor.Event
                 PEventInfo evtInfo = new PEventInfo(broadcaster, param);
                 // The list count is reread each step, so handlers added during dispatch are also
                 // called.
-                for (int i = 0; mEventMap[evt] != null && i < mEventMap[evt].Count; i++)
+                for (int i = 0; mEventMap.ContainsKey(evt) && i < mEventMap[evt].Count; i++)
                 {
                     if (mEventMap[evt][i] != null)
                     {
