@@ -9,8 +9,6 @@ namespace P.UI
     {
         /// <summary>Inactive template inside the content; clones go beside it, named template name + index, and get a LoopListViewItem if it has none.</summary>
         [SerializeField] private GameObject mItemPrefab;
-        /// <summary>Rows go left to right instead of top to bottom.</summary>
-        [SerializeField] private bool mHorizontal;
         private readonly List<LoopListViewItem> mItems = new List<LoopListViewItem>();
         private Action<LoopListViewItem> mOnRefresh;
         private int mCount;
@@ -59,7 +57,7 @@ namespace P.UI
             {
                 RectTransform prev = (RectTransform)mItems[i - 1].transform;
                 Vector2 size = prev.sizeDelta;
-                ((RectTransform)mItems[i].transform).anchoredPosition = prev.anchoredPosition + (mHorizontal ? new Vector2(size.x, 0) : new Vector2(0, -size.y));
+                ((RectTransform)mItems[i].transform).anchoredPosition = prev.anchoredPosition + new Vector2(0, -size.y);
             }
         }
     }
