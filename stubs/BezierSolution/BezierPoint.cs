@@ -8,7 +8,6 @@ namespace BezierSolution
         public Vector3 position
         {
             get { return transform.position; }
-            set { transform.position = value; }
         }
     }
 }

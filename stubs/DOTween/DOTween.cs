@@ -29,13 +29,13 @@ namespace DG.Tweening
         }
 
         /// <summary>Tweens always run in safe mode (a tween whose target was destroyed is killed); nothing is pooled or logged.</summary>
-        public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
+        public static IDOTweenInit Init(bool? recycleAllByDefault, bool? useSafeMode, LogBehaviour? logBehaviour)
         {
             return new Settings();
         }
 
         /// <summary>Stops the tweens whose id or target is targetOrId; with complete they first jump to their end values (OnComplete not called).</summary>
-        public static int Kill(object targetOrId, bool complete = false)
+        public static int Kill(object targetOrId, bool complete)
         {
             return Stop(targetOrId, true, complete, false);
         }

@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping)
         {
             return new Tweener(target, duration, () =>
             {
@@ -25,7 +25,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration, bool snapping)
         {
             return new Tweener(target, duration, () =>
             {
@@ -53,12 +53,12 @@ namespace DG.Tweening
             return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
         }
 
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             return Rotate(target, endValue, duration, mode, false);
         }
 
-        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             return Rotate(target, endValue, duration, mode, true);
         }
@@ -72,7 +72,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping)
         {
             return new Tweener(target, duration, () =>
             {
@@ -81,7 +81,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping)
         {
             return new Tweener(target, duration, () =>
             {
@@ -133,7 +133,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Sends every tween on this target to its end and kills it; returns how many.</summary>
-        public static int DOComplete(this Component target, bool withCallbacks = false)
+        public static int DOComplete(this Component target, bool withCallbacks)
         {
             return DOTween.Stop(target, false, true, withCallbacks);
         }

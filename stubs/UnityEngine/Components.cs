@@ -1,7 +1,6 @@
 // Stand-in for Unity's built-in components: Camera, Renderer, Material, ParticleSystem, Animator, AudioSource, colliders.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -75,12 +74,11 @@ namespace UnityEngine
         {
             readonly ParticleSystem mSystem;
             internal MainModule(ParticleSystem system) { mSystem = system; }
-            public float duration { get => mSystem.mDuration; set => mSystem.mDuration = value; }
             public bool loop { get => mSystem.mLoop; set => mSystem.mLoop = value; }
             public bool playOnAwake { get => mSystem.mPlayOnAwake; set => mSystem.mPlayOnAwake = value; }
             public float simulationSpeed { get => mSystem.mSimulationSpeed; set => mSystem.mSimulationSpeed = value; }
-            public float startLifetimeMultiplier { get => mSystem.mStartLifetime; set => mSystem.mStartLifetime = value; }
-            public float startDelayMultiplier { get => mSystem.mStartDelay; set => mSystem.mStartDelay = value; }
+            public float startLifetimeMultiplier { get => mSystem.mStartLifetime; }
+            public float startDelayMultiplier { get => mSystem.mStartDelay; }
         }
 
         public MainModule main => new MainModule(this);
@@ -97,10 +95,9 @@ namespace UnityEngine
             }
         }
         public bool isPlaying => mStart.HasValue && !mStop.HasValue && Time.time < End;
-        public bool IsAlive(bool withChildren = true) => Systems(withChildren).Any(s => s.mStart.HasValue && Time.time < s.End);
         IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 
-        public void Play(bool withChildren = true)
+        public void Play(bool withChildren)
         {
             foreach (var s in Systems(withChildren))
             {
@@ -109,13 +106,9 @@ namespace UnityEngine
                 s.mStop = null;
             }
         }
-        public void Stop(bool withChildren = true)
+        public void Stop(bool withChildren)
         {
             foreach (var s in Systems(withChildren)) if (s.isPlaying) s.mStop = Time.time;
-        }
-        public void Clear(bool withChildren = true)
-        {
-            foreach (var s in Systems(withChildren)) if (!s.isPlaying) s.mStart = null;
         }
 
         /// <summary>Plays on activation when playOnAwake is set; deactivation stops and clears.</summary>
@@ -143,12 +136,12 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
+        public void Play(string stateName, int layer, float normalizedTime) { }
     }
 
     public sealed class AudioClip : Object
     {
-        public float length { get; internal set; }
+        public float length { get; }
     }
 
     /// <summary>No sound is made: only the playing state is kept (a clip of known length ends by itself).</summary>
@@ -158,14 +151,11 @@ namespace UnityEngine
         [NonSerialized] bool mPaused;
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
         public bool isPlaying => mStarted.HasValue && !mPaused && (loop || clip == null || clip.length <= 0 || Time.time - mStarted < clip.length);
         public void Play() { mStarted = Time.time; mPaused = false; }
         public void Pause() { mPaused = mStarted.HasValue; }
-        public void UnPause() { mPaused = false; }
         public void Stop() { mStarted = null; mPaused = false; }
     }
 
@@ -177,7 +167,7 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
+        public Vector2 offset { get; }
     }
 
     public sealed class PolygonCollider2D : Collider2D

@@ -204,7 +204,6 @@ namespace UnityEngine
             if (y is IEnumerator sub) y = co.mOwner.StartCoroutine(sub);
             co.mWait = y;
             co.mFrame = sStep;
-            if (y is WaitForSeconds w) co.mUntil = Time.time + w.mSeconds;
             if (!sCoroutines.Contains(co)) sCoroutines.Add(co);
         }
 
@@ -270,7 +269,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; internal set; }
@@ -278,7 +276,6 @@ namespace UnityEngine
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
             realtimeSinceStartup += dt;
@@ -286,27 +283,18 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0;
+            deltaTime = time = realtimeSinceStartup = 0;
             frameCount = 0;
             timeScale = 1;
         }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float mSeconds;
-        public WaitForSeconds(float seconds) { mSeconds = seconds; }
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour mOwner;
         internal IEnumerator mRoutine;
         internal object mWait;
         internal int mFrame;
-        internal float mUntil;
         internal bool mDone;
 
         internal Coroutine() { }
@@ -315,12 +303,11 @@ namespace UnityEngine
         {
             Coroutine c => c.mDone,
             AsyncOperation op => op.isDone,
-            WaitForSeconds _ => Time.time >= mUntil,
             _ => true,
         };
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         Action<AsyncOperation> mCompleted;
 

@@ -26,7 +26,6 @@ namespace UnityEngine
         public override int GetHashCode() => mId;
 
         public static Object Instantiate(Object original) => Cloner.Clone(original, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
 
@@ -49,7 +48,6 @@ namespace UnityEngine
         internal readonly List<Component> mComponents = new List<Component>();
         internal Transform mTransform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -60,7 +58,6 @@ namespace UnityEngine
         }
 
         public Transform transform => mTransform;
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public bool activeSelf => mActiveSelf;
         public bool activeInHierarchy => mActiveSelf && (mTransform.mParent == null || mTransform.mParent.mGameObject.activeInHierarchy);
@@ -119,8 +116,8 @@ namespace UnityEngine
         public Component GetComponent(Type type) => mComponents.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.mDestroyed);
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
         Component[] GetComponents(Type type) => mComponents.Where(c => type.IsInstanceOfType(c) && !c.mDestroyed).ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => ComponentsBelow(typeof(T), includeInactive).Cast<T>().ToArray();
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>(false).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => ComponentsBelow(typeof(T), includeInactive).Cast<T>().ToArray();
         IEnumerable<Component> ComponentsBelow(Type type, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) yield break;
@@ -130,7 +127,7 @@ namespace UnityEngine
         }
         /// <summary>Calls the named method on every MonoBehaviour of this object: the first declaration found from the
         /// most-derived type up that takes no parameter or one the value fits.</summary>
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName, object value)
         {
             bool received = false;
             foreach (var b in mComponents.OfType<MonoBehaviour>().ToArray())
@@ -150,13 +147,10 @@ namespace UnityEngine
         internal GameObject mGameObject;
         public GameObject gameObject => mGameObject;
         public Transform transform => mGameObject?.mTransform;
-        public override string name { get => mGameObject?.name; set => mGameObject.name = value; }
+        public override string name { get => mGameObject?.name; }
         public T GetComponent<T>() => mGameObject.GetComponent<T>();
         public Component GetComponent(Type type) => mGameObject.GetComponent(type);
-        public T[] GetComponents<T>() => mGameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => mGameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => mGameObject.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => mGameObject.SendMessage(methodName, value);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => mGameObject.GetComponentsInChildren<T>(includeInactive);
         /// <summary>Follows the object's activation (MonoBehaviour messages, particle systems playing on awake).</summary>
         internal virtual void Refresh() { }
     }

@@ -60,7 +60,7 @@ namespace UnityEngine
             if (type == typeof(Material)) return ext == ".mat";
             if (type == typeof(TextAsset)) return Is(file, sText);
             if (type == typeof(AudioClip)) return Is(file, sAudio);
-            if (typeof(Texture).IsAssignableFrom(type) || type == typeof(Sprite)) return Is(file, sImage);
+            if (type == typeof(Texture2D) || type == typeof(Sprite)) return Is(file, sImage);
             return type == typeof(Object) || ext == ".asset";
         }
 
@@ -90,7 +90,6 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         /// <summary>Done on the next frame, when the asset is loaded and completed raised.</summary>
         public static ResourceRequest LoadAsync(string path, Type type)
         {
@@ -114,30 +113,19 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] mBytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { mBytes = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { mBytes = bytes; }
         public string text => Encoding.UTF8.GetString(mBytes);
-        public byte[] bytes => mBytes;
-        public override string ToString() => text;
     }
 
-    public class Texture : Object
+    public class Texture2D : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = texture?.name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect, name = texture?.name };
         /// <summary>A placeholder sprite of no size (the art is blank).</summary>
         internal static Sprite Blank(string name) => Create(new Texture2D(0, 0) { name = name }, new Rect(), Vector2.zero);
     }
@@ -147,21 +135,10 @@ namespace UnityEngine
     {
         AssetBundle() { }
         public static AssetBundle LoadFromFile(string path) => null;
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-        {
-            var req = new AssetBundleCreateRequest();
-            EngineLoop.CompleteNextFrame(req.Complete);
-            return req;
-        }
         public T LoadAsset<T>(string name) where T : Object => null;
         public Object LoadAsset(string name, Type type) => null;
         public AssetBundleRequest LoadAssetAsync(string name, Type type) => null;
         public void Unload(bool unloadAllLoadedObjects) { }
-    }
-
-    public class AssetBundleCreateRequest : AsyncOperation
-    {
-        public AssetBundle assetBundle => null;
     }
 
     public class AssetBundleRequest : AsyncOperation

@@ -53,7 +53,7 @@ namespace UnityEngine
             return mParent == null ? v : mParent.TransformVector(v);
         }
 
-        public Transform parent { get => mParent; set => SetParent(value, true); }
+        public Transform parent { get => mParent; }
         public int childCount => mChildren.Count;
         public Transform GetChild(int index) => mChildren[index];
         public IEnumerator GetEnumerator() => mChildren.ToArray().GetEnumerator();

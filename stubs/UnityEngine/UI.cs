@@ -47,13 +47,6 @@ namespace UnityEngine.UI
             stream.Clear();
             stream.AddRange(mIndices.Select(i => mVerts[i]));
         }
-        /// <summary>Adds the vertices, each three in a row making a triangle.</summary>
-        public void AddUIVertexTriangleStream(List<UIVertex> verts)
-        {
-            int start = mVerts.Count;
-            mVerts.AddRange(verts);
-            mIndices.AddRange(Enumerable.Range(start, verts.Count));
-        }
     }
 
     public class Graphic : UIBehaviour
@@ -84,18 +77,7 @@ namespace UnityEngine.UI
         public virtual void SetVerticesDirty() { }
         public virtual void SetMaterialDirty() { }
 
-        /// <summary>Fills the mesh with the rect as one quad: bottom-left, top-left, top-right, bottom-right.</summary>
-        protected virtual void OnPopulateMesh(VertexHelper vh)
-        {
-            Rect r = GetPixelAdjustedRect();
-            vh.Clear();
-            foreach (Vector2 p in new[] { new Vector2(r.xMin, r.yMin), new Vector2(r.xMin, r.yMax), new Vector2(r.xMax, r.yMax), new Vector2(r.xMax, r.yMin) })
-            {
-                vh.AddVert(new UIVertex { position = p, color = color });
-            }
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
-        }
+        protected virtual void OnPopulateMesh(VertexHelper vh) { }
     }
 
     public class MaskableGraphic : Graphic { }
@@ -180,33 +162,6 @@ namespace UnityEngine.UI
         public abstract void ModifyMesh(VertexHelper vh);
     }
 
-    /// <summary>Draws the graphic four more times behind itself, offset by effectDistance diagonally, in effectColor.</summary>
-    public class Outline : BaseMeshEffect
-    {
-        public Color effectColor = new Color(0, 0, 0, 0.5f);
-        public Vector2 effectDistance = new Vector2(1, -1);
-
-        public override void ModifyMesh(VertexHelper vh)
-        {
-            if (!IsActive()) return;
-            var stream = new List<UIVertex>();
-            vh.GetUIVertexStream(stream);
-            var output = new List<UIVertex>();
-            foreach (Vector2 sign in new[] { new Vector2(1, 1), new Vector2(1, -1), new Vector2(-1, 1), new Vector2(-1, -1) })
-            {
-                foreach (UIVertex v in stream)
-                {
-                    UIVertex copy = v;
-                    copy.position += (Vector3)(effectDistance * sign);
-                    Color32 c = effectColor;
-                    c.a = (byte)(c.a * v.color.a / 255);
-                    copy.color = c;
-                    output.Add(copy);
-                }
-            }
-            output.AddRange(stream);
-            vh.Clear();
-            vh.AddUIVertexTriangleStream(output);
-        }
-    }
+    /// <summary>Only looked up as a component and switched on or off; nothing is drawn, so it changes no mesh.</summary>
+    public class Outline : UIBehaviour { }
 }
