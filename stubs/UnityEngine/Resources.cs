@@ -13,9 +13,9 @@ namespace UnityEngine
         static Dictionary<string, List<string>> sIndex;
         /// <summary>Per file and asked type; prefabs and .asset files are one object whatever type is asked.</summary>
         static readonly Dictionary<(string, Type), Object> sCache = new Dictionary<(string, Type), Object>();
-        static readonly string[] sText = { ".json", ".txt", ".bytes", ".xml", ".csv" };
-        static readonly string[] sAudio = { ".ogg", ".wav", ".mp3" };
-        static readonly string[] sImage = { ".png", ".jpg" };
+        static readonly string[] sText = { ".json", ".txt", ".bytes" };
+        static readonly string[] sAudio = { ".ogg", ".wav" };
+        static readonly string[] sImage = { ".png" };
 
         internal static void Drop()
         {
