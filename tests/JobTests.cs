@@ -149,6 +149,10 @@ public class JobTests : GameTest
     {
         Boot();
         Tap(PIG, 30);
+        Assert.EndsWith("sprite=41_Door", Line(HZ + "ScrollView/FitUpItem1/InCompleted/IconBG/Icon"));
+        Tap(HZ + "ScrollView/FitUpItem1/InCompleted/Btn");
+        Assert.Equal(15000, Gold);
+        Assert.Equal(0, Singleton<MainCtrl>.Instance.GetUnitCnt(41));
         Tap(HZ + "MapSelect/MapItem1");
         Assert.EndsWith("sprite=btn_gray", Line(BUY));
         Tap(BUY);

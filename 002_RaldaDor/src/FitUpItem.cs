@@ -119,7 +119,7 @@ public class FitUpItem : BaseItem
             // 9.
             mCost = decimal.Ceiling(new decimal(mInfoCfg.Coefficient_A * (mCnt + 1) + mInfoCfg.Coefficient_B));
             mBtnValue.text = Singleton<DataConfig>.Instance.ConvertNumber((decimal)mCost);
-            // Gray only signals the state; OnClickBtn checks gold again and does not check bOpen.
+            // Gray only signals the state; OnClickBtn checks gold and the unlock condition again.
             if (!bOpen || Singleton<PlayerCtrl>.Instance.Info.Gold < mCost)
             {
                 mBtn.spriteName = "btn_gray";
@@ -146,7 +146,8 @@ public class FitUpItem : BaseItem
             UIPopupTips.Instance.ShowQuickTips("TIPS_NEED_UNLOCK");
             return;
         }
-        if (Singleton<PlayerCtrl>.Instance.Info.Gold >= mCost)
+        if (Singleton<PlayerCtrl>.Instance.Info.Gold >= mCost
+            && Utils.CheckCondition(Singleton<MainCtrl>.Instance.CurCfg.ID, mUnitType))
         {
             Singleton<PSDK.SDKManager>.Instance.DoVibrate(2);
             // Cost is captured before DoFitUp, which changes the unit count that the cost depends
