@@ -271,7 +271,9 @@ public class JobTests : GameTest
     public void MapListShowsChapterTwoAndTheComingSoonTip()
     {
         Boot();
+        Buy(3000);
         Tap(HZ + "MapSelect/MapItem1");
+        Assert.Equal("+30/s", Text("Top/Gold/Increase"));
         string screen = Play("screen").Replace("\r", "");
         Assert.Contains("Core/MapRoot/V_2/Map(Clone)\n", screen);
         Assert.DoesNotContain("Core/MapRoot/V_1\n", screen);

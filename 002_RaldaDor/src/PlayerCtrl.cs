@@ -221,7 +221,7 @@ public class PlayerCtrl : Singleton<PlayerCtrl>
                 foreach (var section in item.Value.PartCntMap)
                 {
                     unitType = int.Parse(section.Key);
-                    info = DataConfig.Instance.GetChapterInfoCfg(MainCtrl.Instance.CurCfg.ID, unitType);
+                    info = DataConfig.Instance.GetChapterInfoCfg(item.Value.ID, unitType);
                     if (section.Value > 0)
                     {
                         // Each unit earns ceil((A x count + B) / C) per second; e.g. A=2, count=3,
