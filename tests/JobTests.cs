@@ -281,6 +281,11 @@ public class JobTests : GameTest
         Assert.Equal("0/2", Text(ROW + "Slider/Progress"));
         Tap(HZ + "MapSelect/MapItem2");
         Assert.Contains("PopupTipsItem/Value text=\"新别墅即将到来\"", Play("screen"));
+        MapNode reused = new GameObject("Reused").AddComponent<MapNode>();
+        reused.LoadMap(1);
+        Assert.Equal(1, reused.GetUnitCnt(21));
+        reused.LoadMap(2);
+        Assert.Equal(0, reused.GetUnitCnt(21));
         Assert.Empty(mExceptions);
     }
 

@@ -137,9 +137,9 @@ public class MapNode : PMonoBehaviour
     /// </summary>
     public void EnterMap()
     {
-        // Loaded once per node; later calls keep the same ChapterNode, so changes made here go
-        // straight into the player's save data.
-        if (mChapterInfo == null)
+        // Loaded again only when the node's chapter changes; otherwise later calls keep the same
+        // ChapterNode, so changes made here go straight into the player's save data.
+        if (mChapterInfo == null || mChapterInfo.ID != mChapterCfg.ID)
         {
             mChapterInfo = PlayerCtrl.Instance.GetChapterInfo(mChapterCfg.ID);
         }
@@ -254,7 +254,7 @@ public class MapNode : PMonoBehaviour
                     // later parts reuse it.
                     mCylinderObj.SetRoot(trans.parent, true);
                 }
-                mCylinderObj.transform.localPosition = trans.localPosition;
+                mCylinderObj.transform.position = trans.position;
                 var controller = trans.gameObject.AddComponent<OnePlaneCuttingController>();
                 trans.gameObject.GetComponent<MeshRenderer>().material = ResourceManager.Instance.LoadAsset<Material>("Boat/SliceMaterial");
                 trans.gameObject.SetActive(true);
@@ -262,7 +262,7 @@ public class MapNode : PMonoBehaviour
                 // Moves the cylinder down by six times the part's Y scale over 0.8 seconds.
                 var tween = mCylinderObj.transform.DOMoveEx(new Vector3(trans.position.x, trans.position.y-(trans.localScale.y*6), trans.position.z), 0.8f);
                 yield return null;
-                if(tween != null && tween.IsActive() && tween.IsPlaying())
+                while(tween != null && tween.IsActive() && tween.IsPlaying())
                 {
                     yield return null;
                 }
