@@ -203,6 +203,9 @@ public class JobTests : GameTest
         Assert.Null(Line(HZ + "Left/Goldx2Timer"));
         Assert.Equal("5分钟", Text(HZ + "Left/Goldx2Btn/EffectTime"));
         Assert.Equal("+30/s", Text("Top/Gold/Increase"));
+        Tap(HZ + "Left/Goldx2Btn");
+        Play("wait 301");
+        Assert.Equal("+30/s", Text("Top/Gold/Increase"));
         Assert.Empty(mExceptions);
     }
 

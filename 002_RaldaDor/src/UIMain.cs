@@ -170,7 +170,7 @@ public class UIMain : BaseUI
                 break;
             case PEvent.ProfitChanged:
                 // Shown income is doubled while the double-gold timer runs, so this event is
-                // resent whenever that timer starts or the button reappears.
+                // resent whenever that timer starts or ends, or the button reappears.
                 mGoldIncrease.text = "+" + Singleton<DataConfig>.Instance.ConvertNumber(Singleton<PlayerCtrl>.Instance.TotalProfit *
                             (Singleton<PlayerCtrl>.Instance.RuntimeInfo.Goldx2Timer > 0 ? 2 : 1), 3) +"/s";
                 break;
@@ -285,7 +285,10 @@ public class UIMain : BaseUI
         else
         {
             if (mGoldx2Timer.activeSelf)
+            {
                 mGoldx2Timer.SetActive(false);
+                Singleton<PEventSystem>.Instance.SendEvent(PEvent.ProfitChanged, this, this);
+            }
             // Once the boost runs out, the offer sequence starts again from the 5-minute step.
             Singleton<PlayerCtrl>.Instance.RuntimeInfo.Goldx2Level = 1;
         }
@@ -430,8 +433,8 @@ public class UIMain : BaseUI
     {
         mRangle = Vector3.zero;
         // Only the sign of the horizontal drag is used, so every drag event turns the camera by a
-        // fixed 2.5 steps whatever the drag speed.
-        mRangle.y = eventData.delta.x <= 0 ? -mCameraRotateSpeed : mCameraRotateSpeed;
+        // fixed 2.5 steps whatever the drag speed; a drag with no horizontal movement turns nothing.
+        mRangle.y = System.Math.Sign(eventData.delta.x) * mCameraRotateSpeed;
         Singleton<MainCtrl>.Instance.CameraParentRotate(mRangle);
     }
     private void OnClickFlyPig()
