@@ -4,6 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using P;
+using P.UI;
 using RaldaDor;
 using RaldaDor.Event;
 using UnityEngine;
@@ -158,6 +160,7 @@ public class PartsTestsA : GameTest
         string root = Path.Combine(mDataPath, "Res");
         Directory.CreateDirectory(Path.Combine(root, "Pool"));
         File.WriteAllText(Path.Combine(root, "Pool", "Coin.prefab"), "Coin\n  + GOPBehaviour PreAllocateSize=2 IncreaseAllocateSize=1\n");
+        File.WriteAllText(Path.Combine(root, "Pool", "Spark.prefab"), "Spark\n  + ParticleSystem mStartLifetime=1\n  + ParticlePoolService PreAllocateSize=2\n");
         string shipped = EngineLoop.resourcesPath;
         EngineLoop.resourcesPath = root;
         try
@@ -179,6 +182,20 @@ public class PartsTestsA : GameTest
             GameObject fresh = manager.GetObject("Pool/Coin", "Gold");
             Assert.True(fresh != null);
             Assert.Equal("Gold", fresh.name);
+
+            Transform parent = new GameObject("Fx").transform;
+            ParticlePoolService spark = manager.AddEffect("Pool/Spark", parent);
+            manager.GetObject("Pool/Spark");
+            spark.Play();
+            for (int i = 0; i < 40; i++)
+            {
+                EngineLoop.Step(FRAME);
+            }
+            Assert.False(spark.gameObject.activeSelf);
+            Assert.Same(spark, manager.AddEffect("Pool/Spark", parent));
+            spark.Play();
+            EngineLoop.Step(FRAME);
+            Assert.True(spark.gameObject.activeSelf);
         }
         finally
         {

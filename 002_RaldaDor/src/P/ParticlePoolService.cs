@@ -168,9 +168,10 @@ namespace P
                 }
             }
 
-            // Looping effects never turn on the self-destroy timer.
+            // Looping effects never turn on the self-destroy timer; a replayed effect counts anew.
             if (!IsLoop)
             {
+                mTimer = 0;
                 StopUpdate = false;
             }
         }
