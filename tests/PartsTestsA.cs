@@ -106,6 +106,8 @@ public class PartsTestsA : GameTest
         EventProbe once = new GameObject("Once").AddComponent<EventProbe>();
         once.Once = true;
         events.RegisterEvent(PEvent.RefreshUnitList, once);
+        EventProbe after = new GameObject("After").AddComponent<EventProbe>();
+        events.RegisterEvent(PEvent.RefreshUnitList, after);
 
         events.BroadcastEvent(PEvent.GoldChanged, this, 5);
         events.BroadcastEvent(PEvent.RefreshUnitList, this, 1);
@@ -119,6 +121,7 @@ public class PartsTestsA : GameTest
 
         Assert.Equal(new[] { "GoldChanged 5", "CheckShowFinger 2", "ProfitChanged 7" }, probe.Got);
         Assert.Equal(new[] { "RefreshUnitList 1" }, once.Got);
+        Assert.Equal(new[] { "RefreshUnitList 1", "RefreshUnitList 2" }, after.Got);
     }
 
     [Fact]

@@ -120,12 +120,17 @@ namespace RaldaDor.Event
             {
                 PEventInfo evtInfo = new PEventInfo(broadcaster, param);
                 // The list count is reread each step, so handlers added during dispatch are also
-                // called.
+                // called; a handler that removes itself moves the next one into its slot.
                 for (int i = 0; mEventMap.ContainsKey(evt) && i < mEventMap[evt].Count; i++)
                 {
-                    if (mEventMap[evt][i] != null)
+                    IPEventHandler handler = mEventMap[evt][i];
+                    if (handler != null)
                     {
-                        mEventMap[evt][i].OnEvent(evt, evtInfo);
+                        handler.OnEvent(evt, evtInfo);
+                        if (mEventMap.ContainsKey(evt) && !mEventMap[evt].Contains(handler))
+                        {
+                            i--;
+                        }
                     }
                 }
             }
