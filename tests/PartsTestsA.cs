@@ -387,6 +387,27 @@ public class PartsTestsA : GameTest
         List<UIVertex> stream = new List<UIVertex>();
         mirrored.GetUIVertexStream(stream);
         Assert.Equal(12, stream.Count);
+
+        go.GetComponent<Image>().sprite = Sprite.Create(new Texture2D(0, 0), new Rect(0, 0, 40, 20), Vector2.zero);
+        gradient.SetNativeSize();
+        Assert.Equal(new Vector2(80, 20), go.GetComponent<RectTransform>().sizeDelta);
+        gradient.MirrorEffect = false;
+        gradient.SetNativeSize();
+        Assert.Equal(new Vector2(40, 20), go.GetComponent<RectTransform>().sizeDelta);
+    }
+
+    [Fact]
+    public void AtlasImageSavesItsAtlasNameBeforeItHasASprite()
+    {
+        AtlasImage image = new GameObject("Icon").AddComponent<AtlasImage>();
+        Atlas atlas = new Atlas { name = "Icons", sprites = new List<Sprite>() };
+        image.atlas = atlas;
+
+        image.SaveAtlasName();
+        image.spriteName = "Icons$pig";
+
+        Assert.Same(atlas, image.atlas);
+        Assert.Equal("pig", image.spriteName);
     }
 
     [Fact]

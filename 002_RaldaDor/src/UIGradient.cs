@@ -202,6 +202,10 @@ public class UIGradient : BaseMeshEffect
             // mirror axis.
             CachedRect.sizeDelta = Horizontal ? new Vector2(w * 2f, h) : new Vector2(w, h * 2f);
         }
+        else
+        {
+            CachedRect.sizeDelta = new Vector2(w, h);
+        }
 
         overrideImage.SetVerticesDirty();
     }

@@ -158,11 +158,11 @@ namespace P.UI
         public void SaveAtlasName()
         {
             // Stores the atlas name when it is missing or differs other than in case; a missing
-            // sprite name is taken from the current sprite.
+            // sprite name is taken from the current sprite, if there is one.
             if (m_Atlas != null && (string.IsNullOrEmpty(m_AtlasName) || !m_AtlasName.ToLower().Equals(m_Atlas.name.ToLower())))
             {
                 m_AtlasName = m_Atlas.name;
-                if (string.IsNullOrEmpty(m_SpriteName))
+                if (string.IsNullOrEmpty(m_SpriteName) && sprite != null)
                 {
                     m_SpriteName = sprite.name;
                 }
