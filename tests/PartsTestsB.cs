@@ -136,6 +136,7 @@ public class PartsTestsB : GameTest
     {
         Assert.True(Utility.CompareVersion("9", "12") < 0);
         Assert.True(Utility.CompareVersion("1.0.10", "1.0.9") > 0);
+        Assert.True(Utility.CompareVersion("2.0.0", "1.0.0") > 0);
         Assert.Equal(0, Utility.CompareVersion("1.2.3", "1.2.3"));
         Assert.Equal(0, Utility.CompareVersion("", "1.0"));
     }

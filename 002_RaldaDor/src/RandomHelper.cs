@@ -58,7 +58,7 @@ public class RandomHelper
     private static int GetRandomSeed()
     {
         byte[] bytes = new byte[4];
-        System.Security.Cryptography.RNGCryptoServiceProvider rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
+        using System.Security.Cryptography.RNGCryptoServiceProvider rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
         rng.GetBytes(bytes);
         // Any int can seed System.Random, including negative ones.
         return BitConverter.ToInt32(bytes, 0);

@@ -46,6 +46,7 @@ namespace P.Tools
         {
             var begindex = path.LastIndexOf('/');
             var endindex = path.LastIndexOf('.');
+            if (endindex <= begindex) endindex = path.Length;
             return path.Substring(begindex + 1, endindex - begindex - 1);
         }
         public static string GetPersistentFilePath()
@@ -266,6 +267,7 @@ namespace P.Tools
                         DeleteAllFile(strDirs[i]);
                     }
                 }
+                return true;
             }
 
             return false;
@@ -418,15 +420,15 @@ namespace P.Tools
             }
         }
 
-        public static void WriteFile<T>(string key, T t) where T : class
+        public static bool WriteFile<T>(string key, T t) where T : class
         {
             if (t == null)
             {
                 DeleteFile(key);
-                return;
+                return true;
             }
             var bytes = Serialize(t);
-            WriteFile(bytes, null, key + ".bytes", StorageType.Persistent);
+            return WriteFile(bytes, null, key + ".bytes", StorageType.Persistent);
         }
 
         public static T ReadFile<T>(string key) where T : class
@@ -569,7 +571,7 @@ namespace P.Tools
             }
             else
             {
-                for (int i = 1; i < NUMBER; i++)
+                for (int i = 0; i < NUMBER; i++)
                 {
                     res1 = 0;
                     if (i < v1.Length)
