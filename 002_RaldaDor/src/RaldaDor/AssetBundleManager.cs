@@ -80,8 +80,10 @@ namespace RaldaDor
         }
 
         /// <summary>
-        /// Only download operations record results; a success adds the bundle, a failure stores or
-        /// replaces its error message, and either way the name leaves the downloading list.
+        /// Only download operations record results; a bundle that LoadAsset opened in the meantime
+        /// gains a reference, a success adds the bundle and clears an earlier error, a failure
+        /// stores or replaces its error message, and either way the name leaves the downloading
+        /// list.
         /// </summary>
         private void ProcessFinishedOperation(AssetBundleLoadOperation operation)
         {
@@ -91,11 +93,14 @@ namespace RaldaDor
                 return;
             }
 
-            if (string.IsNullOrEmpty(download.error))
+            if (mLoadedAssetBundleMap.ContainsKey(download.assetBundleName))
             {
-                // Add throws if the name is already in the map, for example when LoadAsset loaded
-                // it synchronously in the meantime.
+                mLoadedAssetBundleMap[download.assetBundleName].AddRef();
+            }
+            else if (string.IsNullOrEmpty(download.error))
+            {
                 mLoadedAssetBundleMap.Add(download.assetBundleName, download.assetBundle);
+                mDownloadingErrorMap.Remove(download.assetBundleName);
             }
             else
             {
@@ -392,6 +397,11 @@ namespace RaldaDor
 			if (System.IO.File.Exists(fullpath) == false){
 				return null;
 			}
+			if (mAssetBundleMainfest == null)
+			{
+				LogUtil.LogError(LogType.Res, "[AB] LoadAsset Please initialize first!");
+				return null;
+			}
 			{
 				string[] strs = null;
 				if (mDependenceMap.ContainsKey(assetBundleName))
@@ -432,8 +442,9 @@ namespace RaldaDor
             }
 
             // Remapping happens after the file check, so the file tested above is the unremapped
-            // name.
+            // name; a new bundle is opened from the remapped one.
             assetBundleName = RemapVariantName(assetBundleName);
+            fullpath = System.IO.Path.Combine(mBaseDownloadingURL, assetBundleName);
 
 
 			LoadedAssetBundle bundle = null;
@@ -449,10 +460,14 @@ namespace RaldaDor
                 }
             }
 			else{
-				// A new bundle enters the map wrapped even if LoadFromFile returned null.
+				// Only a bundle that opened enters the map, so a failed one is tried again later.
 				assetBundle = AssetBundle.LoadFromFile(fullpath);
-				bundle = new LoadedAssetBundle(assetBundle);
-                mLoadedAssetBundleMap.Add(assetBundleName, bundle);
+				if (assetBundle != null)
+				{
+					bundle = new LoadedAssetBundle(assetBundle);
+					mLoadedAssetBundleMap.Add(assetBundleName, bundle);
+					mDownloadingErrorMap.Remove(assetBundleName);
+				}
 			}  
             if (assetBundle != null)
             {
@@ -542,7 +557,11 @@ namespace RaldaDor
             {
                 UnloadAssetBundleInternal(dependencies[i], unloadAll);
             }
-            mDependenceMap.Remove(assetBundleName);
+            // The record stays while the bundle itself is still loaded, for its later unloads.
+            if (!mLoadedAssetBundleMap.ContainsKey(assetBundleName))
+            {
+                mDependenceMap.Remove(assetBundleName);
+            }
         }
 
         protected void UnloadAssetBundleInternal(string assetBundleName, bool unloadAll = false)
@@ -552,10 +571,10 @@ namespace RaldaDor
                 return;
             }
 
-            string error = null;
-            // Goes through GetLoadedAssetBundle, so a bundle with a failed or unloaded dependency
-            // is not released here.
-            var bundle = GetLoadedAssetBundle(assetBundleName, out error);
+            // Looked up directly, so a bundle with a failed or unloaded dependency is still
+            // released here.
+            LoadedAssetBundle bundle = null;
+            mLoadedAssetBundleMap.TryGetValue(assetBundleName, out bundle);
             if (bundle == null)
                 return;
 
