@@ -57,10 +57,13 @@ public class ResourceManager : Singleton<ResourceManager>
         {
             switch (type)
             {
-                case EType.assetbundle: assetBundle = DownloadHandlerAssetBundle.GetContent(req); break;
+                case EType.assetbundle: assetBundle = AssetBundle.LoadFromMemory(req.downloadHandler.data); break;
                 case EType.audioclip: audioClip = DownloadHandlerAudioClip.GetContent(req); break;
                 case EType.text: text = req.downloadHandler.text; break;
-                case EType.texture: texture = DownloadHandlerTexture.GetContent(req); break;
+                case EType.texture:
+                    texture = new Texture2D(2, 2);
+                    texture.LoadImage(req.downloadHandler.data);
+                    break;
                 case EType.bytes:
                 default: bytes = req.downloadHandler.data; break;
             }
@@ -178,6 +181,7 @@ public class ResourceManager : Singleton<ResourceManager>
                 if (mWorkingReq.error.Contains("WWW request was cancelled"))
                 {
                     mWorkingReqHandler.Release();
+                    mWorkingReq.Dispose();
                     mWorkingReq = null;
                     mWorkingReqHandler = null;
                     mFetchingQueue.RemoveAt(0);
@@ -186,6 +190,7 @@ public class ResourceManager : Singleton<ResourceManager>
 
                 _wwwRH = mWorkingReqHandler;
                 _wwwRH.error = mWorkingReq.error;
+                mWorkingReq.Dispose();
                 mWorkingReq = null;
                 mWorkingReqHandler = null;
                 mFetchingQueue.RemoveAt(0);

@@ -85,21 +85,9 @@ namespace UnityEngine.Networking
         public string text => data == null ? null : Encoding.UTF8.GetString(data);
     }
 
-    /// <summary>No asset bundles are built for this platform (see AssetBundle), so there is none to read.</summary>
-    public static class DownloadHandlerAssetBundle
-    {
-        public static AssetBundle GetContent(UnityWebRequest www) => null;
-    }
-
     /// <summary>A blank clip named after the file the request read (the game's sounds are blank placeholders).</summary>
     public static class DownloadHandlerAudioClip
     {
         public static AudioClip GetContent(UnityWebRequest www) => new AudioClip { name = www.FileName };
-    }
-
-    /// <summary>A blank texture named after the file the request read (the game's art is blank placeholders).</summary>
-    public static class DownloadHandlerTexture
-    {
-        public static Texture2D GetContent(UnityWebRequest www) => new Texture2D(0, 0) { name = www.FileName };
     }
 }

@@ -122,6 +122,12 @@ namespace UnityEngine
         public Texture2D(int width, int height) { }
     }
 
+    /// <summary>The art is blank: an image is taken as loaded when there are bytes to read.</summary>
+    public static class ImageConversion
+    {
+        public static bool LoadImage(this Texture2D tex, byte[] data) => data != null && data.Length > 0;
+    }
+
     public sealed class Sprite : Object
     {
         public Rect rect { get; private set; }
@@ -135,6 +141,7 @@ namespace UnityEngine
     {
         AssetBundle() { }
         public static AssetBundle LoadFromFile(string path) => null;
+        public static AssetBundle LoadFromMemory(byte[] binary) => null;
         public T LoadAsset<T>(string name) where T : Object => null;
         public Object LoadAsset(string name, Type type) => null;
         public AssetBundleRequest LoadAssetAsync(string name, Type type) => null;
