@@ -201,7 +201,7 @@ public class App : BaseApp
         yield return null;
     }
 
-    IEnumerator ResUnzip(string versionFile, bool bSuccessful, string abPath, bool bFirst)
+    IEnumerator ResUnzip(string versionFile, bool bSuccessful, string abPath, ClassWrapper<bool> bFirst)
     {
         if (File.Exists(versionFile))
         {
@@ -231,7 +231,7 @@ public class App : BaseApp
         bool bRes = false;
         var targetPath = Utility.GetFullPath(string.Empty, "AssetBundles.png", Utility.StorageType.StreamingAssets);
         {
-            UnityWebRequest wwwTemp = UnityWebRequest.Get(targetPath);
+            using UnityWebRequest wwwTemp = UnityWebRequest.Get(targetPath);
             yield return wwwTemp.SendWebRequest();
             bRes = (string.IsNullOrEmpty(wwwTemp.error) && wwwTemp.downloadHandler.data != null && wwwTemp.downloadHandler.data.Length > 0);
         }
@@ -262,14 +262,14 @@ public class App : BaseApp
             if (packageVersion > localInfoVersion)
             {
                 Utility.DeleteAllFile(abPath);
-                bFirst = false;
+                bFirst.Value = false;
             }
         }
 
         yield return null;
     }
 
-    IEnumerator ResFirstInstall(bool bFirst, bool bErrorBreak, float startTime)
+    IEnumerator ResFirstInstall(bool bFirst, ClassWrapper<bool> bErrorBreak, float startTime)
     {
         //——执行解压操作==========
         if ((PlayerPrefs.GetInt("first_install", 0) == 0) || !bFirst)
@@ -303,7 +303,7 @@ public class App : BaseApp
             {
                 if (bStartZip)
                 {
-                    bErrorBreak = true;
+                    bErrorBreak.Value = true;
                     UpdatingUI.ShowProgress("直接进入更新流程", 0.1f);
                 }
             }
@@ -318,14 +318,14 @@ public class App : BaseApp
         yield return null;
     }
 
-    IEnumerator ResDownloading(string remotePath, bool bSuccessful, string versionFile, bool bErrorBreak)
+    IEnumerator ResDownloading(string remotePath, bool bSuccessful, string versionFile, ClassWrapper<bool> bErrorBreak)
     {
         bool bs = true;
         UpdatingUI.Show();
         UpdatingUI.ShowProgress("检测更新中...", 0.1f);
 
         var serverBuildVersion = string.Format("{0}/{1}", remotePath, "BundleVersion");
-        UnityWebRequest www = UnityWebRequest.Get(serverBuildVersion);
+        using UnityWebRequest www = UnityWebRequest.Get(serverBuildVersion);
         yield return www.SendWebRequest();
 
         if (www.error == null) // not error
@@ -500,9 +500,15 @@ public class App : BaseApp
                     }
 
                     //——写md5文件
+                    // Only files that did download are listed, so a failed one is fetched again
+                    // on the next check.
                     mLocalInfo.Version = mServerInfo.Version;
                     mLocalInfo.BuildTime = mServerInfo.BuildTime;
-                    mLocalInfo.ResList = mServerInfo.ResList;
+                    mLocalInfo.ResList = new List<string>();
+                    foreach (var item in mLocalInfoMap)
+                    {
+                        mLocalInfo.ResList.Add(item.Key + "|" + item.Value);
+                    }
                     var tempLan = mPackageLanguage;
                     if (mLocalInfo.MultiLanguageResMap == null)
                     {
@@ -516,7 +522,7 @@ public class App : BaseApp
         }
         else
         {
-            bErrorBreak |= bs;
+            bErrorBreak.Value |= bs;
         }
 
         yield return null;
