@@ -201,7 +201,7 @@ public class LogUtil
 
             // This is only an initial capacity hint. A 20-character format with 3 args reserves 25
             // characters, and the builder grows as needed.
-            StringBuilder builder = new StringBuilder(format.Length + (args.Length + 2));
+            StringBuilder builder = new StringBuilder(format.Length + ((null == args ? 0 : args.Length) + 2));
             _AppendTime(ref builder);
             _AppendFrameCount(ref builder);
             _AppendTag(ref builder, ref logTag);
@@ -221,7 +221,7 @@ public class LogUtil
                 throw new System.ArgumentNullException("format");
             }
 
-            StringBuilder builder = new StringBuilder(format.Length + (args.Length + 2));
+            StringBuilder builder = new StringBuilder(format.Length + ((null == args ? 0 : args.Length) + 2));
             _AppendTime(ref builder);
             _AppendFrameCount(ref builder);
             // This overload takes its colour and size from the caller and uses the registered tag
@@ -242,7 +242,7 @@ public class LogUtil
             throw new System.ArgumentNullException("format");
         }
 
-        StringBuilder builder = new StringBuilder(format.Length + (args.Length + 2));
+        StringBuilder builder = new StringBuilder(format.Length + ((null == args ? 0 : args.Length) + 2));
         _AppendTime(ref builder);
         _AppendFrameCount(ref builder);
         // With no args, the format is appended literally, so braces in it are not parsed as
@@ -270,7 +270,7 @@ public class LogUtil
             throw new System.ArgumentNullException("format");
         }
 
-        StringBuilder builder = new StringBuilder(format.Length + (args.Length + 2));
+        StringBuilder builder = new StringBuilder(format.Length + ((null == args ? 0 : args.Length) + 2));
         _AppendTime(ref builder);
         _AppendFrameCount(ref builder);
         LogTag logTag;
@@ -297,7 +297,7 @@ public class LogUtil
             throw new System.ArgumentNullException("format");
         }
 
-        StringBuilder builder = new StringBuilder(format.Length + (args.Length + 2));
+        StringBuilder builder = new StringBuilder(format.Length + ((null == args ? 0 : args.Length) + 2));
         _AppendTime(ref builder);
         _AppendFrameCount(ref builder);
         if (null != args && args.Length > 0)
@@ -319,7 +319,7 @@ public class LogUtil
             throw new System.ArgumentNullException("format");
         }
 
-        StringBuilder builder = new StringBuilder(format.Length + (args.Length + 2));
+        StringBuilder builder = new StringBuilder(format.Length + ((null == args ? 0 : args.Length) + 2));
         _AppendTime(ref builder);
         _AppendFrameCount(ref builder);
         LogTag logTag;
@@ -339,7 +339,7 @@ public class LogUtil
             throw new System.ArgumentNullException("format");
         }
 
-        StringBuilder builder = new StringBuilder(format.Length + (args.Length + 2));
+        StringBuilder builder = new StringBuilder(format.Length + ((null == args ? 0 : args.Length) + 2));
         _AppendTime(ref builder);
         _AppendFrameCount(ref builder);
         LogTag logTag;
@@ -370,9 +370,10 @@ public class LogUtil
         sOutputPath = outputPath;
 
         // A writer is opened only if EnableWriteLog is already true. Set that flag before calling
-        // this, or no file is opened.
+        // this, or no file is opened. A writer already open is closed first.
         if (sEnableWriteLog)
         {
+            CloseOutput();
             if (!string.IsNullOrEmpty(sOutputPath))
             {
                 try
