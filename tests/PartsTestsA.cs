@@ -1,4 +1,4 @@
-// Job 12, first half: LogUtil, PEventSystem, Task, pools, audio, UI, DataConfig, toggles, UIGradient and PolygonImage through their own code.
+// Job 12, first half: LogUtil, PEventSystem, Task, pools, audio, UI, DataConfig, toggles, UIGradient, AtlasImage and PolygonImage through their own code.
 #define TRACE_LOG
 using System.Collections;
 using System.Collections.Generic;
