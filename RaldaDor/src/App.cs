@@ -272,7 +272,7 @@ public class App : BaseApp
     IEnumerator ResFirstInstall(bool bFirst, ClassWrapper<bool> bErrorBreak, float startTime)
     {
         //——执行解压操作==========
-        if ((PlayerPrefs.GetInt("first_install", 0) == 0) || !bFirst)
+        if ((PlayerPrefs.GetInt(StringUtils.STR_APPINSTALLED, 0) == 0) || !bFirst)
         {
             // 直接解压操作
             String zipFile = Utility.GetFullPath(String.Empty, "AssetBundles.png", Utility.StorageType.StreamingAssets);
@@ -298,7 +298,7 @@ public class App : BaseApp
             };
 
             ClassWrapper<bool> resultCallBack = new ClassWrapper<bool>();
-            yield return ZipUtility.UnzipAsync(zipFile, Utility.GetFullPath("AssetBundles", string.Empty, Utility.StorageType.Persistent), resultCallBack, UpdatingUI.ZipHandler, startAction);
+            yield return ZipUtility.UnzipAsync(zipFile, Utility.GetFullPath(Utility.AssetBundlesOutputPath, string.Empty, Utility.StorageType.Persistent), resultCallBack, UpdatingUI.ZipHandler, startAction);
             if (!resultCallBack.Value)
             {
                 if (bStartZip)
@@ -309,7 +309,7 @@ public class App : BaseApp
             }
             else
             {
-                PlayerPrefs.SetInt("first_install", 1);
+                PlayerPrefs.SetInt(StringUtils.STR_APPINSTALLED, 1);
                 PlayerPrefs.Save();
                 UpdatingUI.ZipHandler(1, 1);
             }
@@ -453,7 +453,7 @@ public class App : BaseApp
                                 downloads[i].OnDownloadProgress = downloadingHandler;
 
                                 var target = remotePath + url;
-                                var targetPath = Utility.GetFullPath("AssetBundles", url, Utility.StorageType.Persistent);
+                                var targetPath = Utility.GetFullPath(Utility.AssetBundlesOutputPath, url, Utility.StorageType.Persistent);
                                 downloads[i].DownloadFileAsync(target, false, targetPath);
                                 ++activeCnt;
                             }

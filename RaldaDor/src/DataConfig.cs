@@ -139,30 +139,30 @@ public partial class DataConfig : Singleton<DataConfig>
     {
         switch (unitType)
         {
-            case 11:
-            case 12:
-            case 13:
-            case 14:
-            case 15:
-            case 16:
+            case UnitType.ROOF_BF:
+            case UnitType.ROOF_DTC:
+            case UnitType.ROOF_FSCL:
+            case UnitType.ROOF_JQ:
+            case UnitType.ROOF_JQB:
+            case UnitType.ROOF_TCZ:
                 return 100 + (cnt - 1) * 20;
-            case 21:
-            case 22:
-            case 23:
-            case 24:
-            case 25:
-            case 26:
-            case 27:
+            case UnitType.WALL_BF:
+            case UnitType.WALL_DTC:
+            case UnitType.WALL_FSCL:
+            case UnitType.WALL_JQB:
+            case UnitType.WALL_JY:
+            case UnitType.WALL_QB:
+            case UnitType.WALL_ZKJ:
                 // Integer arithmetic overflows int before the conversion to decimal when cnt is
                 // very large.
                 return (cnt + 1) * 600;
-            case 31:
-            case 32:
+            case UnitType.WINDOW_CBK:
+            case UnitType.WINDOW_CBL:
                 return (cnt + 1) * 78000;
-            case 41:
-            case 42:
+            case UnitType.DOOR_AZM:
+            case UnitType.DOOR_MK:
                 return (cnt + 1) * 78000;
-            case 51:
+            case UnitType.DECORATE:
                 return (cnt + 1) * 900;
         }
 
@@ -183,30 +183,30 @@ public partial class DataConfig : Singleton<DataConfig>
 
         switch (unitType)
         {
-            case 11:
-            case 12:
-            case 13:
-            case 14:
-            case 15:
-            case 16:
+            case UnitType.ROOF_BF:
+            case UnitType.ROOF_DTC:
+            case UnitType.ROOF_FSCL:
+            case UnitType.ROOF_JQ:
+            case UnitType.ROOF_JQB:
+            case UnitType.ROOF_TCZ:
                 // decimal.One is multiplied first so the division is done in decimal, and
                 // fractions survive; for example cnt = 2 gives 120/20 = 6.
                 return decimal.One * (100 + (cnt - 1) * 20) / 20;
-            case 21:
-            case 22:
-            case 23:
-            case 24:
-            case 25:
-            case 26:
-            case 27:
+            case UnitType.WALL_BF:
+            case UnitType.WALL_DTC:
+            case UnitType.WALL_FSCL:
+            case UnitType.WALL_JQB:
+            case UnitType.WALL_JY:
+            case UnitType.WALL_QB:
+            case UnitType.WALL_ZKJ:
                 return decimal.One * (cnt - 1) * 600 / 120;
-            case 31:
-            case 32:
+            case UnitType.WINDOW_CBK:
+            case UnitType.WINDOW_CBL:
                 return decimal.One * (cnt - 1) * 7800 / 120;
-            case 41:
-            case 42:
+            case UnitType.DOOR_AZM:
+            case UnitType.DOOR_MK:
                 return decimal.One * (cnt - 1) * 7800 / 120;
-            case 51:
+            case UnitType.DECORATE:
                 return decimal.One * (cnt - 1) * 900 / 120;
         }
 

@@ -32,7 +32,7 @@ public class OnePlaneCuttingController : PMonoBehaviour
             return;
         // The plane's local forward axis in world space is used as the cut normal; TransformVector
         // includes scale.
-        mNormal = mPlane.transform.TransformVector(new Vector3(0, 0, 1));
+        mNormal = mPlane.transform.TransformVector(Vector3.forward);
         mPosition = mPlane.transform.position;
         // Renderer.material gives this object its own material instance, so other objects sharing
         // the material are not cut.

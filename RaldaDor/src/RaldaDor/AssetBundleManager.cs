@@ -27,7 +27,7 @@ namespace RaldaDor
         {
             // Every bundle path is built from this base; Initialize must run before LoadAsset can
             // find any file.
-            mBaseDownloadingURL = Utility.GetFullPath("AssetBundles", "", Utility.StorageType.Persistent);
+            mBaseDownloadingURL = Utility.GetFullPath(Utility.AssetBundlesOutputPath, "", Utility.StorageType.Persistent);
 
             var platformName = Utility.GetPlatformName();
             //加载所有文件的依赖表
