@@ -33,7 +33,7 @@ public class App : BaseApp
 
         //——设置帧率
         Application.targetFrameRate = 30;
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         DOTween.Init(true, true, LogBehaviour.Verbose).SetCapacity(200, 10);
 
         Singleton<ResourceManager>.Instance.Create();
@@ -90,7 +90,7 @@ public class App : BaseApp
         {
             if (mUpdatingUI == null)
             {
-                GameObject t = GameObject.Instantiate(Resources.Load<GameObject>("UIUpdating")) as GameObject;
+                GameObject t = GameObject.Instantiate(Resources.Load<GameObject>("UIUpdating"));
                 if (t != null)
                 {
                     Transform c2d = transform.Find("Canvas2D");
@@ -320,7 +320,6 @@ public class App : BaseApp
 
     IEnumerator ResDownloading(string remotePath, bool bSuccessful, string versionFile, ClassWrapper<bool> bErrorBreak)
     {
-        bool bs = true;
         UpdatingUI.Show();
         UpdatingUI.ShowProgress("检测更新中...", 0.1f);
 
@@ -391,8 +390,7 @@ public class App : BaseApp
                         downloadQueue.Enqueue(item);
                     }
 
-                    bool bToUpdate = true;
-                    bToUpdate = false;
+                    bool bToUpdate = false;
                     var updateDesc = string.Format("本次更新内容大约为{0}MB，是否现在进行下载更新？", (int)(totalStorage / 1048576.0f));
                     UpdatingUI.ShowPopup("提示更新", updateDesc);
                     UpdatingUI.onSureHandle = () =>
@@ -509,12 +507,11 @@ public class App : BaseApp
                     {
                         mLocalInfo.ResList.Add(item.Key + "|" + item.Value);
                     }
-                    var tempLan = mPackageLanguage;
                     if (mLocalInfo.MultiLanguageResMap == null)
                     {
                         mLocalInfo.MultiLanguageResMap = new Dictionary<string, List<string>>();
                     }
-                    mLocalInfo.MultiLanguageResMap[tempLan] = mServerInfo.MultiLanguageResMap[tempLan];                 
+                    mLocalInfo.MultiLanguageResMap[mPackageLanguage] = mServerInfo.MultiLanguageResMap[mPackageLanguage];
 
                     Utility.WriteFile(BinarySerialization.SerializeObjectToByteArray(mLocalInfo), null, versionFile, Utility.StorageType.Custom);
                 }
@@ -522,7 +519,7 @@ public class App : BaseApp
         }
         else
         {
-            bErrorBreak.Value |= bs;
+            bErrorBreak.Value = true;
         }
 
         yield return null;

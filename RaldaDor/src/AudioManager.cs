@@ -123,7 +123,7 @@ public class AudioManager : SingletonMono<AudioManager>
         if (mAudioClipMap.ContainsKey(name)
             && null != mAudioClipMap[name])
         {
-            ac = mAudioClipMap[name]; ;
+            ac = mAudioClipMap[name];
         }
 
         if (null == ac)

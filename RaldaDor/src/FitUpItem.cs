@@ -106,7 +106,7 @@ public class FitUpItem : BaseItem
                 // Income per second is (A * count + B) / C rounded up; with A=2, count=3, B=1, C=2
                 // it shows 4/s. The arithmetic runs in the config field type before the decimal
                 // conversion.
-                mAddGold.text = string.Format("{0}/s", Singleton<DataConfig>.Instance.ConvertNumber((decimal)decimal.Ceiling(new decimal((mInfoCfg.Coefficient_A * mCnt + mInfoCfg.Coefficient_B) / mInfoCfg.Coefficient_C))));
+                mAddGold.text = string.Format("{0}/s", Singleton<DataConfig>.Instance.ConvertNumber(decimal.Ceiling(new decimal((mInfoCfg.Coefficient_A * mCnt + mInfoCfg.Coefficient_B) / mInfoCfg.Coefficient_C))));
             }
             else
             {
@@ -118,7 +118,7 @@ public class FitUpItem : BaseItem
             // Next purchase costs A * (count + 1) + B rounded up; with A=2, count=3, B=1 it costs
             // 9.
             mCost = decimal.Ceiling(new decimal(mInfoCfg.Coefficient_A * (mCnt + 1) + mInfoCfg.Coefficient_B));
-            mBtnValue.text = Singleton<DataConfig>.Instance.ConvertNumber((decimal)mCost);
+            mBtnValue.text = Singleton<DataConfig>.Instance.ConvertNumber(mCost);
             // Gray only signals the state; OnClickBtn checks gold and the unlock condition again.
             if (!bOpen || Singleton<PlayerCtrl>.Instance.Info.Gold < mCost)
             {

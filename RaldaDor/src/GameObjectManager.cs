@@ -25,8 +25,7 @@ public class GameObjectManager : Singleton<GameObjectManager>
         }
         else
         {
-            GameObject prefab = null;
-            prefab = Singleton<ResourceManager>.Instance.LoadAsset<GameObject>(prefabPath);
+            GameObject prefab = Singleton<ResourceManager>.Instance.LoadAsset<GameObject>(prefabPath);
 
             if (null != prefab)
             {
@@ -41,7 +40,7 @@ public class GameObjectManager : Singleton<GameObjectManager>
                 }
                 else
                 {
-                    go = GameObject.Instantiate(prefab) as GameObject;
+                    go = GameObject.Instantiate(prefab);
                 }
             }
         }

@@ -46,8 +46,7 @@ public static class MonoBehavioreExtend
     /// <returns></returns>
     public static T Clone<T>(this System.Object obj)
     {
-        string abc = LitJson.JsonMapper.ToJson(obj);
-        return LitJson.JsonMapper.ToObject<T>(abc);
+        return LitJson.JsonMapper.ToObject<T>(LitJson.JsonMapper.ToJson(obj));
     }
     #endregion
 

@@ -48,8 +48,7 @@ public class RandomHelper
         List<T> re = new List<T>();
         for (int i = 0; i < count; i++)
         {
-            T t = list[probabilityList[i].Key];
-            re.Add(t);
+            re.Add(list[probabilityList[i].Key]);
         }
 
         return re;

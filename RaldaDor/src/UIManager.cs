@@ -57,8 +57,7 @@ public class UIManager : Singleton<UIManager>
         // loaded again and the entry is overwritten.
         if (!mUIMap.ContainsKey(key) || mUIMap[key] == null)
         {
-            GameObject assetObj;
-            assetObj = ResourceManager.Instance.LoadAsset<GameObject>("View/" + key, null, null);
+            GameObject assetObj = ResourceManager.Instance.LoadAsset<GameObject>("View/" + key, null, null);
 
             if (assetObj == null)
             {

@@ -142,7 +142,7 @@ namespace PSDK
         {
             var jsonData = new JsonData();
             jsonData["type"] = (int)FuncType.Vibrate;
-            jsonData["mode"] = (int)mode;
+            jsonData["mode"] = mode;
             _platform.request(jsonData.ToJson());
         }
 

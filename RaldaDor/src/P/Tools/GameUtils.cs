@@ -143,7 +143,6 @@ namespace P.Tools
         /// <returns></returns>
         public static string ConverNumber(decimal d, string[] units, int triggerNum, int bit)
         {
-            var result = string.Empty;
             // Below triggerNum the whole number is shown with group separators. Example with bit 3
             // and units {"", "K", "M"}: 12340 is not under 10^3 but is under 10^6, so it is
             // divided by 10^3 and shows "12.34K". Values past the last unit's range give an empty
@@ -152,15 +151,14 @@ namespace P.Tools
             {
                 return d.ToString("N0");
             }
-            decimal temp = d;
             for (int i = 0; i < units.Length; i++)
             {
-                if ((double)temp < System.Math.Pow(10, (i + 1) * bit))
+                if ((double)d < System.Math.Pow(10, (i + 1) * bit))
                 {
-                    return (temp / (decimal)Mathf.Pow(10, i * bit)).ToString("#0.##") + units[i];
+                    return (d / (decimal)Mathf.Pow(10, i * bit)).ToString("#0.##") + units[i];
                 }
             }
-            return result;
+            return string.Empty;
         }
 
         /// <summary>
@@ -168,7 +166,7 @@ namespace P.Tools
         /// </summary>
         public static List<List<int>> JsonToDListForInt(string jsonStr)
         {
-            List<List<int>> result = new List<List<int>>();
+            List<List<int>> result;
             TryJsonToDListForInt(jsonStr, out result);
             return result;
         }

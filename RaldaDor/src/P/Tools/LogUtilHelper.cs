@@ -44,8 +44,7 @@ namespace P.Tools
             LogUtil.EnableFrameCount = false;
             LogUtil.EnableTime = false;
             string curDate = LogUtil.GetCurrentDateTimeToString();
-            string logDir = "Log";
-            logDir = Application.persistentDataPath + "/" + logDir;
+            string logDir = Application.persistentDataPath + "/Log";
             // The folder must exist before the output path inside it is set.
             if (!Directory.Exists(logDir))
             {

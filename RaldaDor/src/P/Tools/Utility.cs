@@ -133,8 +133,7 @@ namespace P.Tools
 
         public static byte[] DesEncrypt(byte[] bytes, string encryptKey)
         {
-            byte[] key = null;
-            key = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
+            byte[] key = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
 
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             using (MemoryStream ms = new MemoryStream())
@@ -148,8 +147,7 @@ namespace P.Tools
 
         public static byte[] DesDecrypt(byte[] bytes, string decryptKey)
         {
-            byte[] key = null;
-            key = Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
+            byte[] key = Encoding.UTF8.GetBytes(decryptKey.Substring(0, 8));
 
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
             using (MemoryStream ms = new MemoryStream())
