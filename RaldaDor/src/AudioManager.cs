@@ -76,11 +76,11 @@ public class AudioManager : SingletonMono<AudioManager>
         {
             if (mAudioSourceBGM == null)
             {
-                GameObject go1 = new GameObject("#BGM");
-                go1.transform.SetParent(transform);
-                go1.transform.localScale = Vector3.one;
-                go1.transform.localPosition = Vector3.zero;
-                mAudioSourceBGM = go1.AddComponent<AudioSource>();
+                GameObject go = new GameObject("#BGM");
+                go.transform.SetParent(transform);
+                go.transform.localScale = Vector3.one;
+                go.transform.localPosition = Vector3.zero;
+                mAudioSourceBGM = go.AddComponent<AudioSource>();
             }
             return mAudioSourceBGM;
         }
@@ -92,11 +92,11 @@ public class AudioManager : SingletonMono<AudioManager>
         {
             if (mAudioSourceSound == null)
             {
-                GameObject go2 = new GameObject("#Sound");
-                go2.transform.SetParent(transform);
-                go2.transform.localScale = Vector3.one;
-                go2.transform.localPosition = Vector3.zero;
-                mAudioSourceSound = go2.AddComponent<AudioSource>();
+                GameObject go = new GameObject("#Sound");
+                go.transform.SetParent(transform);
+                go.transform.localScale = Vector3.one;
+                go.transform.localPosition = Vector3.zero;
+                mAudioSourceSound = go.AddComponent<AudioSource>();
             }
             return mAudioSourceSound;
         }

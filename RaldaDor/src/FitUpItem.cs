@@ -131,10 +131,10 @@ public class FitUpItem : BaseItem
         }
     }
 
-    public void SetData(int unityType)
+    public void SetData(int unitType)
     {
         Init();
-        mUnitType = unityType;
+        mUnitType = unitType;
         RefreshItem();
         Show();
     }
@@ -152,9 +152,9 @@ public class FitUpItem : BaseItem
             Singleton<PSDK.SDKManager>.Instance.DoVibrate(2);
             // Cost is captured before DoFitUp, which changes the unit count that the cost depends
             // on.
-            var back = mCost;
+            var cost = mCost;
             Singleton<MainCtrl>.Instance.DoFitUp(mUnitType);
-            Singleton<PlayerCtrl>.Instance.ChangedGold(-back, true);
+            Singleton<PlayerCtrl>.Instance.ChangedGold(-cost, true);
             RefreshItem();
         }
     }

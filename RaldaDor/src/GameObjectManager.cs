@@ -34,9 +34,9 @@ public class GameObjectManager : Singleton<GameObjectManager>
                 var gop = prefab.GetComponent<GOPBehaviour>();
                 if (null != gop)
                 {
-                    GameObjectPool gop1 = new GameObjectPool(key, prefab, gop.PreAllocateSize, gop.IncreaseAllocateSize);
-                    mObjectPoolMap.Add(key, gop1);
-                    go = gop1.GetObject();
+                    GameObjectPool pool = new GameObjectPool(key, prefab, gop.PreAllocateSize, gop.IncreaseAllocateSize);
+                    mObjectPoolMap.Add(key, pool);
+                    go = pool.GetObject();
                 }
                 else
                 {

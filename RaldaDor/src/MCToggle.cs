@@ -48,20 +48,20 @@ public class MCToggle
         this.mSelfImg = go.GetComponent<Image>();
         this.mIndex = index;
 
-        Transform downObj = this.mTransform.Find("Down");
-        this.mDownObj = downObj == null ? null : downObj.gameObject;
+        Transform child = this.mTransform.Find("Down");
+        this.mDownObj = child == null ? null : child.gameObject;
 
-        downObj = this.mTransform.Find("UnDown");
-        this.mUnDownObj = downObj == null ? null : downObj.gameObject;
+        child = this.mTransform.Find("UnDown");
+        this.mUnDownObj = child == null ? null : child.gameObject;
 
-        downObj = this.mTransform.Find("Label");
-        this.mLabel = downObj == null ? null : downObj.GetComponent<Text>();
+        child = this.mTransform.Find("Label");
+        this.mLabel = child == null ? null : child.GetComponent<Text>();
 
-        downObj = this.mTransform.Find("UnDown/Value");
-        this.mUnDownLabel = downObj == null ? null : downObj.GetComponent<Text>();
+        child = this.mTransform.Find("UnDown/Value");
+        this.mUnDownLabel = child == null ? null : child.GetComponent<Text>();
 
-        downObj = this.mTransform.Find("Down/Value");
-        this.mDownLabel = downObj == null ? null : downObj.GetComponent<Text>();
+        child = this.mTransform.Find("Down/Value");
+        this.mDownLabel = child == null ? null : child.GetComponent<Text>();
 
         // Down is hidden at creation so the toggle always starts off.
         if (this.mDownObj != null && this.mDownObj.activeSelf)

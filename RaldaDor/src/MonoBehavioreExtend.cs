@@ -20,9 +20,9 @@ public static class MonoBehavioreExtend
         SetRoot(go.transform, parent, bChangeLayer);
     }
 
-    public static void SetRoot(this RaldaDor.PMonoBehaviour pMono, Transform parent, bool bChangeLaya = true)
+    public static void SetRoot(this RaldaDor.PMonoBehaviour pMono, Transform parent, bool bChangeLayer = true)
     {
-        SetRoot(pMono.CachedTransform, parent, bChangeLaya);
+        SetRoot(pMono.CachedTransform, parent, bChangeLayer);
     }
 
     public static void Reset(this Transform trans)

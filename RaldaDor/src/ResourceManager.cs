@@ -372,11 +372,11 @@ public class ResourceManager : Singleton<ResourceManager>
             }
 
             //多包情况下。优先加载自定义文件夹内的AB
-            DirectoryInfo TDI = Directory.GetParent(Utility.GetFullPath("Assets/SourceRes", assetBundleName, Utility.StorageType.Custom));
-            if (TDI.Exists)
+            DirectoryInfo parentDir = Directory.GetParent(Utility.GetFullPath("Assets/SourceRes", assetBundleName, Utility.StorageType.Custom));
+            if (parentDir.Exists)
             {
                 string[] tempStr = assetBundleName.Split('/');
-                FileInfo[] tempFiles = TDI.GetFiles(tempStr[tempStr.Length - 1] + ".*");
+                FileInfo[] tempFiles = parentDir.GetFiles(tempStr[tempStr.Length - 1] + ".*");
                 for (int i = 0; i < tempFiles.Length; i++)
                 {
                     // Meta files are skipped, and a type filter applies only to Atlas, GameObject

@@ -61,7 +61,7 @@ public class UIGradient : BaseMeshEffect
 
         if (Horizontal)
         {
-            float uiElementHeight = mTopX - mBottomX;
+            float uiElementWidth = mTopX - mBottomX;
 
             UIVertex uiVertex = new UIVertex();
             for (int i = 0; i < helper.currentVertCount; i++)
@@ -70,7 +70,7 @@ public class UIGradient : BaseMeshEffect
 
                 // With a span from 0 to 100, a vertex at 25 gets t = 0.25, a quarter of the way to
                 // EndColor. Color32.Lerp clamps t to [0, 1].
-                mColorLerpT = (uiVertex.position.x - mBottomX) / uiElementHeight;
+                mColorLerpT = (uiVertex.position.x - mBottomX) / uiElementWidth;
 
                 uiVertex.color = Color32.Lerp(StartColor, EndColor, mColorLerpT);
                 helper.SetUIVertex(uiVertex, i);

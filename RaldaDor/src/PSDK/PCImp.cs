@@ -54,24 +54,24 @@ namespace PSDK
                     _listener.SendMessage("OnExitSuccess", retData.ToJson());
                     break;
                 case FuncType.RewardAd:
-                    var exceptionRewardData = new JsonData();
+                    var rewardData = new JsonData();
                     // Reward and force ads report Skipped right away so callers continue as if the
                     // ad had finished.
-                    exceptionRewardData["status"] = (int)ADStatus.Skipped;
-                    exceptionRewardData["err"] = string.Empty;
-                    _listener.SendMessage("OnRewardAd", exceptionRewardData.ToJson());
+                    rewardData["status"] = (int)ADStatus.Skipped;
+                    rewardData["err"] = string.Empty;
+                    _listener.SendMessage("OnRewardAd", rewardData.ToJson());
                     break;
                 case FuncType.ForceAd:
-                    var exceptionForceData = new JsonData();
-                    exceptionForceData["status"] = (int)ADStatus.Skipped;
-                    exceptionForceData["err"] = string.Empty;
-                    _listener.SendMessage("OnForceAd", exceptionForceData.ToJson());
+                    var forceData = new JsonData();
+                    forceData["status"] = (int)ADStatus.Skipped;
+                    forceData["err"] = string.Empty;
+                    _listener.SendMessage("OnForceAd", forceData.ToJson());
                     break;
                 case FuncType.BannerAd:
-                    var exceptionBannerData = new JsonData();
-                    exceptionBannerData["status"] = (int)ADStatus.Show;
-                    exceptionBannerData["err"] = string.Empty;
-                    _listener.SendMessage("OnBannerAd", exceptionBannerData.ToJson());
+                    var bannerData = new JsonData();
+                    bannerData["status"] = (int)ADStatus.Show;
+                    bannerData["err"] = string.Empty;
+                    _listener.SendMessage("OnBannerAd", bannerData.ToJson());
                     break;
                 default:
                     break;

@@ -160,13 +160,13 @@ namespace RaldaDor
                     continue;
                 }
                 var bundlePrestr = stringArrays[0];
-                var bunldePostStr = stringArrays[1];
+                var bundlePostStr = stringArrays[1];
                 // Only the part before the first dot is compared, so "ui.hd" and "ui.sd" both
                 // match "ui".
                 if (bundlePrestr.CompareTo(preStr) == 0)
                 {
                     // Calculate index of the variant in the array
-                    int curFit = Array.IndexOf(mActiveVariants, bunldePostStr);
+                    int curFit = Array.IndexOf(mActiveVariants, bundlePostStr);
                     // If not in the list, we give it a low priority
                     if (curFit == -1) curFit = int.MaxValue - 1;
                     // Strict less-than keeps the earliest bundle on ties.
@@ -366,8 +366,8 @@ namespace RaldaDor
         private string GetABName(string prefabName)
         {
             // With no slash LastIndexOf gives -1, so the whole name is returned.
-            int v = prefabName.LastIndexOf('/');
-            return prefabName.Substring(v + 1);
+            int index = prefabName.LastIndexOf('/');
+            return prefabName.Substring(index + 1);
         }
 
         /// <summary>

@@ -500,8 +500,8 @@ namespace P.Tools
                 }
                 else
                 {
-                    string n1 = "";
-                    if (localResDict.TryGetValue(item.Key, out n1) && !item.Value.Equals(n1))
+                    string localValue = "";
+                    if (localResDict.TryGetValue(item.Key, out localValue) && !item.Value.Equals(localValue))
                     {
                         newResDict.Add(item.Key, item.Value);
                         if (serverResStorageDic.ContainsKey(item.Key)) newStorageDic.Add(item.Key, serverResStorageDic[item.Key]);

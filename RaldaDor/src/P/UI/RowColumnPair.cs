@@ -8,10 +8,10 @@ namespace P.UI
         public int mRow;
         public int mColumn;
 
-        public RowColumnPair(int row1, int column1)
+        public RowColumnPair(int row, int column)
         {
-            mRow = row1;
-            mColumn = column1;
+            mRow = row;
+            mColumn = column;
         }
 
         public bool Equals(RowColumnPair other)
