@@ -1,4 +1,4 @@
-// Job 1: the start, booted as the Player does.
+// The start, booted as the Player does.
 using RaldaDor;
 using UnityEngine;
 using Xunit;

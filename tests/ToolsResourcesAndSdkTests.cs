@@ -1,4 +1,4 @@
-// Job 12 (B): camera follower, collider relay, weighted picks, Utility, BinarySerialization, the download queue, asset bundles, unzip, Downloader and the SDK over PCImp.
+// Tools, resources and the SDK through their own code: camera follower, collider relay, weighted picks, Utility, BinarySerialization, the download queue, asset bundles, unzip, Downloader and the SDK over PCImp.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ using UBDA;
 using UnityEngine;
 using Xunit;
 
-public class PartsTestsB : GameTest
+public class ToolsResourcesAndSdkTests : GameTest
 {
     /// <summary>
     /// Steps frames until done holds (background requests land on a later frame); fails after 5 s.

@@ -1,4 +1,4 @@
-// Job 12, first half: LogUtil, PEventSystem, Task, pools, audio, UI, DataConfig, toggles, UIGradient, AtlasImage and PolygonImage through their own code.
+// The core systems and UI parts through their own code: LogUtil, PEventSystem, Task, pools, audio, UI, DataConfig, toggles, UIGradient, AtlasImage and PolygonImage.
 #define TRACE_LOG
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class PartsTestsA : GameTest
+public class CoreAndUITests : GameTest
 {
     private const float FRAME = 1f / 30f;
 

@@ -1,4 +1,4 @@
-// Jobs 2-11 played as the Player plays them: taps, drags, waits and the screen, from a fresh save.
+// The game played as the Player plays it: taps, drags, waits and the screen, from a fresh save.
 using System;
 using System.Linq;
 using RaldaDor;
@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class JobTests : GameTest
+public class GameplayTests : GameTest
 {
     private const string UI = "App/Canvas2D/UIMain/";
     private const string HZ = "Bottom/HandleZone/";
