@@ -93,7 +93,7 @@ public class EventTriggerListener : EventTrigger
 
 
     /// <summary>
-    /// Selection event. Called when the timeObject gets selected (like a button gets a highlight) by a valid means - such as controller, keyboard or similar.
+    /// Selection event. Called when the object gets selected (like a button gets a highlight) by a valid means - such as controller, keyboard or similar.
     /// </summary>
 
     public override void OnSelect(BaseEventData eventData)
@@ -103,7 +103,7 @@ public class EventTriggerListener : EventTrigger
 
 
     /// <summary>
-    /// Continual (in-between-frame) selection event while this timeObject is selected.
+    /// Continual (in-between-frame) selection event while this object is selected.
     /// </summary>
 
     public override void OnUpdateSelected(BaseEventData eventData)
