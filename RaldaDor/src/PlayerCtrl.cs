@@ -33,7 +33,7 @@ public class PlayerCtrl : Singleton<PlayerCtrl>
     /// <summary>
     /// 存档使用key
     /// </summary>
-    private readonly string PLYAER_DATA_SAVE_KEY = "bigvilla.player.data";
+    private readonly string PLAYER_DATA_SAVE_KEY = "bigvilla.player.data";
     private bool mIsPlayerDataLoaded = false;
 
     /// <summary>
@@ -68,7 +68,7 @@ public class PlayerCtrl : Singleton<PlayerCtrl>
         SingletonMono<BaseApp>.Instance.RegisterUpdate(OnUpdate);
 
         //读取存档
-        var jsonStr = PlayerPrefs.GetString(PLYAER_DATA_SAVE_KEY, string.Empty);
+        var jsonStr = PlayerPrefs.GetString(PLAYER_DATA_SAVE_KEY, string.Empty);
         // No save yet: a new player starts on chapter 1, which is unlocked so its first unit
         // becomes available.
         if (string.IsNullOrEmpty(jsonStr))
@@ -98,7 +98,7 @@ public class PlayerCtrl : Singleton<PlayerCtrl>
     /// </summary>
     public void SaveInfo()
     {
-        PlayerPrefs.SetString(PLYAER_DATA_SAVE_KEY, JsonMapper.ToJson(Info));
+        PlayerPrefs.SetString(PLAYER_DATA_SAVE_KEY, JsonMapper.ToJson(Info));
         PlayerPrefs.Save();
     }
 

@@ -10,7 +10,7 @@ using P.Tools;
 [RequireComponent( typeof(PolygonCollider2D))]
 public class PolygonImage : Image
 {
-    private PolygonCollider2D mPoygon;
+    private PolygonCollider2D mPolygon;
 
     protected PolygonImage()
     {
@@ -23,11 +23,11 @@ public class PolygonImage : Image
     {
         get
         {
-            if( mPoygon == null)
+            if( mPolygon == null)
             {
-                mPoygon = GetComponent<PolygonCollider2D>();
+                mPolygon = GetComponent<PolygonCollider2D>();
             }
-             return mPoygon;     
+             return mPolygon;     
         }
     }
 

@@ -42,7 +42,7 @@ namespace P
             }
         }
 
-        int[] mRedererSortOrders = null;
+        int[] mRendererSortOrders = null;
         Renderer[] mCachedRenderers = null;
         public Renderer[] CachedRederers
         {
@@ -51,9 +51,9 @@ namespace P
                 if (mCachedRenderers == null)
                 {
                     mCachedRenderers = CachedGameObject.GetComponentsInChildren<Renderer>(true);
-                    mRedererSortOrders = new int[mCachedRenderers.Length];
-                    for (int i = 0; i < mRedererSortOrders.Length; i++)
-                        mRedererSortOrders[i] = mCachedRenderers[i].sortingOrder;                    
+                    mRendererSortOrders = new int[mCachedRenderers.Length];
+                    for (int i = 0; i < mRendererSortOrders.Length; i++)
+                        mRendererSortOrders[i] = mCachedRenderers[i].sortingOrder;                    
                 }
 
                 return mCachedRenderers;
@@ -66,7 +66,7 @@ namespace P
         public void ResetRenderers()
         {
             for (int i = 0; i < mCachedRenderers.Length; i++)
-                mCachedRenderers[i].sortingOrder = mRedererSortOrders[i];
+                mCachedRenderers[i].sortingOrder = mRendererSortOrders[i];
         }
 
         float mMaxTime = 0;

@@ -15,8 +15,8 @@ namespace RaldaDor
     {
         public AssetBundleManifest AssetBundleMainfestObject
         {
-            get { return mAssetBundleMainfest; }
-            set { mAssetBundleMainfest = value; }
+            get { return mAssetBundleManifest; }
+            set { mAssetBundleManifest = value; }
         }
 
         /// <summary>
@@ -131,13 +131,13 @@ namespace RaldaDor
                 return null;
             }
 
-            if (mAssetBundleMainfest == null)
+            if (mAssetBundleManifest == null)
             {
                 LogUtil.LogError(LogType.Res, "[AB] RemapVariantName Please initialize first!");
                 return null;
             }
 
-            string[] bundlesWithVariant = mAssetBundleMainfest.GetAllAssetBundlesWithVariant();
+            string[] bundlesWithVariant = mAssetBundleManifest.GetAllAssetBundlesWithVariant();
             string[] split = assetBundleName.Split('.');
             if (split == null || split.Length == 0)
             {
@@ -195,7 +195,7 @@ namespace RaldaDor
             }
 
             // Requires a loaded manifest; a null manifest throws here.
-            string[] dependences = mAssetBundleMainfest.GetAllDependencies(assetBundleName);
+            string[] dependences = mAssetBundleManifest.GetAllDependencies(assetBundleName);
             for (int i = 0; dependences != null && i < dependences.Length; ++i)
             {
                 if (dependences[i].ToLower().Contains("atlas"))
@@ -211,7 +211,7 @@ namespace RaldaDor
         }
 
         //加载AB包完成情况
-        protected bool LoadAssetBundleInternal(string assetBundleName, bool isLoadingAssetBundleMainfest)
+        protected bool LoadAssetBundleInternal(string assetBundleName, bool isLoadingAssetBundleManifest)
         {
             // Returns true when the bundle is already loaded (its count is raised) or already
             // loading, and false when a new open operation was just queued.
@@ -258,7 +258,7 @@ namespace RaldaDor
                 return;
             }
 
-            if (mAssetBundleMainfest == null)
+            if (mAssetBundleManifest == null)
             {
                 LogUtil.LogError(LogType.Res, "[AB] LoadDependencies Please initialize first!");
                 return;
@@ -293,25 +293,25 @@ namespace RaldaDor
         /// 加载AssetBundle
         /// </summary>
         /// <param name="assetBundleName"></param>
-        /// <param name="isLoadingAssetBundleMainfest"></param>
-        protected void LoadAssetBundle(string assetBundleName, bool isLoadingAssetBundleMainfest = false)
+        /// <param name="isLoadingAssetBundleManifest"></param>
+        protected void LoadAssetBundle(string assetBundleName, bool isLoadingAssetBundleManifest = false)
         {
             if(string.IsNullOrEmpty(assetBundleName))
             {
                 return;
             }
 
-            if (!isLoadingAssetBundleMainfest && mAssetBundleMainfest == null) 
+            if (!isLoadingAssetBundleManifest && mAssetBundleManifest == null) 
             {
                 LogUtil.LogError(LogType.Res, "Please initialize first!");
                 return;
             }
 
             // mark assetBundle manifest
-            var assetBundleLoaded = LoadAssetBundleInternal(assetBundleName, isLoadingAssetBundleMainfest);
+            var assetBundleLoaded = LoadAssetBundleInternal(assetBundleName, isLoadingAssetBundleManifest);
             // Dependencies are only queued on the first request; a cached or loading bundle
             // assumes its dependencies were handled then.
-            if (!assetBundleLoaded && !isLoadingAssetBundleMainfest)
+            if (!assetBundleLoaded && !isLoadingAssetBundleManifest)
             {
 
                 LoadDependencies(assetBundleName);
@@ -397,7 +397,7 @@ namespace RaldaDor
 			if (System.IO.File.Exists(fullpath) == false){
 				return null;
 			}
-			if (mAssetBundleMainfest == null)
+			if (mAssetBundleManifest == null)
 			{
 				LogUtil.LogError(LogType.Res, "[AB] LoadAsset Please initialize first!");
 				return null;
@@ -593,7 +593,7 @@ namespace RaldaDor
         }
 
         private string mBaseDownloadingURL = string.Empty;
-        private AssetBundleManifest mAssetBundleMainfest   = null;
+        private AssetBundleManifest mAssetBundleManifest   = null;
         private Dictionary<string, LoadedAssetBundle> mLoadedAssetBundleMap = new Dictionary<string, LoadedAssetBundle>();
         private Dictionary<string, string> mDownloadingErrorMap = new Dictionary<string, string>();
         private List<string> mDownloadingBundles = new List<string>();

@@ -140,16 +140,16 @@ namespace RaldaDor.Event
         /// 发送事件
         /// </summary>
         /// <param name="evt">消息名称</param>
-        /// <param name="reciever">消息接收者</param>
+        /// <param name="receiver">消息接收者</param>
         /// <param name="sender">消息发送者</param>
-        public void SendEvent(PEvent evt, object reciever, object sender, params object[] param)
+        public void SendEvent(PEvent evt, object receiver, object sender, params object[] param)
         {
-            if (reciever == null || sender == null)
+            if (receiver == null || sender == null)
             {
                 return;
             }
 
-            GameObject obj = reciever as GameObject;
+            GameObject obj = receiver as GameObject;
             PEventInfo evtInfo = new PEventInfo(sender, param);
             IPEventHandler handler = null;
 
@@ -170,7 +170,7 @@ namespace RaldaDor.Event
             }
             else
             {
-                handler = reciever as IPEventHandler;
+                handler = receiver as IPEventHandler;
                 if (handler != null)
                 {
                     handler.OnEvent(evt, evtInfo);
